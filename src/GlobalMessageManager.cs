@@ -1,0 +1,6 @@
+/// <summary>
+/// The hub's message manager.
+/// </summary>
+public class GlobalMessageManager : MonoSingleton<GlobalMessageManager>
+{
+}
