@@ -54,7 +54,12 @@ public static class Engine
         {
             foreach (MonoBehaviour mb in go.Components.OfType<MonoBehaviour>().ToArray())
             {
-                if (!mb._started && (mb._started = true) && Call(mb, "Start") is IEnumerator e) StartRoutine(mb, e);
+                if (!mb._started)
+                {
+                    mb._started = true;
+                    if (Call(mb, "Start") is IEnumerator e) StartRoutine(mb, e);
+                }
+
                 Call(mb, "Update");
             }
         }
