@@ -31,9 +31,8 @@ public class MainAppLaunchPageManager : MonoBehaviour
 
     private void Awake()
     {
-        // The local is never used; reading Instance is what creates the message manager before
-        // Start runs.
-        GlobalMessageManager messageManager = GlobalMessageManager.Instance; // 初始化
+        // Reading Instance is what creates the message manager before Start runs.
+        _ = GlobalMessageManager.Instance; // 初始化
     }
 
     IEnumerator Start()
