@@ -23,7 +23,7 @@ public class Report : MonoBehaviour
     private void HandleException(object sender, System.UnhandledExceptionEventArgs eArgs)
     {
         System.Exception exception = (System.Exception) eArgs.ExceptionObject;
-        HandleLog(exception.Message.ToString(), exception.StackTrace.ToString(), LogType.Exception);
+        HandleLog(exception.Message, exception.StackTrace, LogType.Exception);
     }
 
     void HandleLog(string logString, string stackTrace, LogType type)
@@ -68,6 +68,6 @@ public class Report : MonoBehaviour
             return parts;
         }
 
-        return new[] {"Exception", message.ToString()};
+        return new[] {"Exception", message};
     }
 }
