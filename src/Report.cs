@@ -43,8 +43,8 @@ public class Report : MonoBehaviour
                 PluginManager.Instance.analyticsPlugin.SendEvent("exception", _info);
 
                 //发送异常
-                string[] paths = getMessageParts(logString);
-                PluginManager.Instance.internalSDk.RecordCustomException(paths[0], paths[1], stackTrace);
+                string[] parts = getMessageParts(logString);
+                PluginManager.Instance.internalSDk.RecordCustomException(parts[0], parts[1], stackTrace);
             }
         }
     }
