@@ -13,7 +13,7 @@ namespace LuaFramework {
         }
 
         public void Print() {
-            UnityEngine.Debug.Log("wrapVersion:" + wrapVersion + "     resVersion:" + resVersion + "   isPrelaunch:" + prelaunch + "   testLocalUrl:" + testLocalUrl);
+            Debug.Log("wrapVersion:" + wrapVersion + "     resVersion:" + resVersion + "   isPrelaunch:" + prelaunch + "   testLocalUrl:" + testLocalUrl);
         }
     }
 
@@ -22,8 +22,8 @@ namespace LuaFramework {
         public static bool DebugMode = true;                    //调试模式-用于内部测试
 
         public const string appKey = "com.example.mainapp";
-        static LuaFramework.Config _config = new LuaFramework.Config();
-        public static LuaFramework.Config config { get { return _config; } }
+        static Config _config = new Config();
+        public static Config config { get { return _config; } }
         /// <summary>
         /// Reads the current config on each access, so values follow the latest SetConfig call and
         /// are 0 before the first one.
@@ -34,7 +34,7 @@ namespace LuaFramework {
         public static void SetConfig(string text) {
             // Replaces the whole config, so any field missing from the text falls back to 0 or
             // false rather than keeping its earlier value.
-            _config = UnityEngine.JsonUtility.FromJson<LuaFramework.Config>(text);
+            _config = JsonUtility.FromJson<Config>(text);
             // Runs after parsing and before Print, so the log shows the reset wrapVersion.
             if (_config.prelaunch && PluginManager.Instance.internalSDk.isTestMode()) {
                 _config.wrapVersion = 0;
